@@ -1,0 +1,25 @@
+using System.Data;
+using GlobaleDefinitionen;
+using GlobaleDefinitionen.Interfaces;
+
+namespace ElvoNex.Datenzugriff
+{
+    /// <summary>
+    ///     Schnittstelle für die Konvertierung des Ergebnisses aus dem Datenzugriffsreaders in ein Fachobjekt.
+    /// </summary>
+    /// <typeparam name="T1"> Fachobjekt </typeparam>
+    public interface IDatenObjektErzeuger<T1> where T1 : IAbbildung
+    {
+        /// <summary>
+        /// Converts one reader record into a domain object.
+        /// </summary>
+        void SetAbfrage(IAbfragenAusfuehrer abfrage);
+
+        /// <summary>
+        ///     Erzeugt für einen DB-Reader ein gefülltes Fachobjekt
+        /// </summary>
+        /// <param name="datensatz"> mit Daten gefüllter Record </param>
+        /// <returns> ausgefülltes Fachobjekt </returns>
+        T1 ErzeugeDatenObjektAus(IDataRecord datensatz);
+    }
+}

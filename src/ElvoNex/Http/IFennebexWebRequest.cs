@@ -1,0 +1,17 @@
+using System.Net;
+using System.Net.Http;
+using ElvoNex.Logging;
+using GlobaleDefinitionen;
+using ElvoNexTools;
+
+namespace ElvoNex.Http
+{
+    public interface IFennebexWebRequest
+    {
+        /// <summary>
+        /// Wraps request creation so callers receive a WebRequest without calling the static
+        /// factory themselves.
+        /// </summary>
+        WebRequest Erstelle(string requestUriString);
+    }
+}
