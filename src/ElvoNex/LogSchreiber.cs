@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using GlobaleDefinitionen;
-using GlobaleDefinitionen.Logging;
 
 namespace ElvoNex
 {

@@ -3,7 +3,6 @@ using ElvoNex;
 using ElvoNex.Backend.Basis;
 using ElvoNex.Datenzugriff;
 using ElvoNex.Logging;
-using ElvoNex.Tools;
 using GlobaleDefinitionen;
 
 namespace Implementationen

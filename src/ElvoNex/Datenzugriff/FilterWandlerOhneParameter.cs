@@ -3,6 +3,8 @@ using System.Collections.Generic;
 
 namespace ElvoNex.Datenzugriff
     {
+    using GlobaleDefinitionen = global::GlobaleDefinitionen;
+
     /// <summary>
     /// Turns filter values into inline SQL literals instead of bound parameters, so every value
     /// must pass through _Wandel to be quoted or escaped.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using GlobaleDefinitionen;
-using GlobaleDefinitionen.Interfaces;
 
 namespace ElvoNex.Datenzugriff
 {

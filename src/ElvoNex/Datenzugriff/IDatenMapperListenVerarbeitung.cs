@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using GlobaleDefinitionen;
-using GlobaleDefinitionen.Interfaces;
 
 namespace ElvoNex.Datenzugriff
 {

@@ -1,6 +1,5 @@
 using System.Data;
 using GlobaleDefinitionen;
-using GlobaleDefinitionen.Interfaces;
 
 namespace ElvoNex.Datenzugriff
 {

@@ -6,8 +6,6 @@ using GlobaleDefinitionen;
 
 namespace ElvoNex.Datenzugriff
 {
-	using GlobaleDefinitionen.Extensions;
-
 	public class MakroMapper : DatenMapper<Makro>, IMakroMapper
 	{
 		private string _SqlLoescheMakros;

@@ -1,7 +1,7 @@
 namespace ElvoNex.Datenzugriff
 {
     using ElvoNex.Backend.Basis;
-    using GlobaleDefinitionen;
+    using global::GlobaleDefinitionen;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -5,11 +5,8 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using Renci.SshNet;
-using ElvoNex.Implementationen;
 using ElvoNex.Resourcen;
 using GlobaleDefinitionen;
-using Resourcen;
-using LogLevel = GlobaleDefinitionen.LogLevel;
 using Renci.SshNet.Common;
 
 namespace ElvoNex.FTP

@@ -1,9 +1,8 @@
 using System;
 using System.Net;
-using ElvoNex.Implementationen;
+using Implementationen;
 using ElvoNex.Resourcen;
 using GlobaleDefinitionen;
-using Resourcen;
 using System.IO;
 
 namespace ElvoNex.FTP

@@ -3,11 +3,7 @@ using System.IO;
 using System.Net;
 using Implementationen;
 using ElvoNex.Logging;
-using ElvoNex.Tools;
 using GlobaleDefinitionen;
-using GlobaleDefinitionen.Ftp;
-using GlobaleDefinitionen.Implementationen;
-using GlobaleDefinitionen.Logging;
 
 namespace ElvoNex.FTP
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Net;
 using GlobaleDefinitionen;
-using ElvoNex.Implementationen;
-using GlobaleDefinitionen.Definitionen;
 
 namespace ElvoNex.FTP
 {

@@ -2,8 +2,6 @@ using System;
 using System.Net;
 using Implementationen;
 using GlobaleDefinitionen;
-using GlobaleDefinitionen.Ftp;
-using GlobaleDefinitionen.Logging;
 
 namespace ElvoNex.FTP
 {

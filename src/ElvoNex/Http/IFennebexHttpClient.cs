@@ -1,5 +1,4 @@
 using GlobaleDefinitionen;
-using ElvoNexTools;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using ElvoNex.Logging;

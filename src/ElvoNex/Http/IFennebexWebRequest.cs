@@ -2,7 +2,6 @@ using System.Net;
 using System.Net.Http;
 using ElvoNex.Logging;
 using GlobaleDefinitionen;
-using ElvoNexTools;
 
 namespace ElvoNex.Http
 {

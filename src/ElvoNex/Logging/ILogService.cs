@@ -1,6 +1,5 @@
 using ElvoNex.Datenzugriff;
 using GlobaleDefinitionen;
-using ElvoNexTools;
 using System;
 
 namespace ElvoNex.Logging

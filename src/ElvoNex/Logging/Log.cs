@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GlobaleDefinitionen;
-using GlobaleDefinitionen.Interfaces;
 
 namespace ElvoNex.Logging
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using ElvoNex.Datenzugriff;
 using GlobaleDefinitionen;
-using Abfragen = ElvoNex.Datenzugriff.Abfragen;
 
 namespace ElvoNex.Logging
 {
@@ -69,6 +68,14 @@ INSERT ilog (ilog_datum, ilog_thread, ilog_level, ilog_logger, ilog_eintrag, ilo
             var obj = Abfragen.ErmittleWertAusStatement(serverParameter, statement, para, CommandType.Text);
             var ergebnis = obj as string;
             return ergebnis;
+        }
+
+        /// <summary>
+        /// Log entries are never deleted one by one, so no key is needed.
+        /// </summary>
+        protected override IDataParameter[] _ErstelleParameterListeFuerLoeschung(Log element)
+        {
+            return new IDataParameter[0];
         }
 
         protected override void _SetzeAktuelleFehlermeldungenFuer(Log element)

@@ -1,5 +1,4 @@
 using GlobaleDefinitionen;
-using GlobaleDefinitionen.Interfaces;
 
 namespace ElvoNex.UserLogin
 {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using ElvoNex.Datenzugriff;
-using ElvoNex.Tools;
 using GlobaleDefinitionen;
 
 namespace ElvoNex.UserLogin
