@@ -35,8 +35,7 @@ namespace GlobaleDefinitionen
         /// </summary>
         public bool IstGueltig()
         {
-            return opti_mandant > 0 && opti_option > 0 && opti_userid >= 0 && opti_pcname != null
-                   && !new OptiPruefung().Pruefe(this).HatFehler();
+            return opti_mandant > 0 && opti_option > 0 && opti_userid >= 0 && !new OptiPruefung().Pruefe(this).HatFehler();
         }
 
         public override string ToString()
@@ -50,9 +49,10 @@ namespace GlobaleDefinitionen
         public override FehlerObjekt FuehrePruefungenDurch(Opti element, string propertyName)
         {
             var fehlerGesamt = new FehlerObjekt();
-            if ((propertyName == "opti_typ" || string.IsNullOrEmpty(propertyName)) && string.IsNullOrWhiteSpace(element.opti_typ))
+            // The computer name is part of the key; the rows of user 0 have an empty one.
+            if ((propertyName == "opti_pcname" || string.IsNullOrEmpty(propertyName)) && element.opti_pcname == null)
             {
-                fehlerGesamt.Add("Optionstyp fehlt!");
+                fehlerGesamt.Add("PC-Name fehlt!");
             }
 
             return fehlerGesamt;

@@ -25,8 +25,8 @@ namespace ElvoNex.Datenzugriff
 		{
 			var parameter = new[]
 			{
-				new SqlParameter("Mandant", serverParameter.Mandant),
-				new SqlParameter("NetFilter", "NET.Filter")
+				Abfragen.ErzeugeParameter("@Mandant", serverParameter.Mandant),
+				Abfragen.ErzeugeParameter("@NetFilter", "NET.Filter")
 			};
 
 			// "NET.Filter" is bound as a parameter value and compared against makro_formular.
@@ -40,9 +40,9 @@ namespace ElvoNex.Datenzugriff
 		{
 			var parameter = new[]
 			{
-				new SqlParameter("Mandant", serverParameter.Mandant),
-				new SqlParameter("NetFilter", "NET.Filter"),
-				new SqlParameter("Bezeichnung", makroBezeichnung)
+				Abfragen.ErzeugeParameter("@Mandant", serverParameter.Mandant),
+				Abfragen.ErzeugeParameter("@NetFilter", "NET.Filter"),
+				Abfragen.ErzeugeParameter("@Bezeichnung", makroBezeichnung)
 			};
 
 			var makros = _HoleElementeFuer(serverParameter, "SELECT * FROM dbo.makro WHERE makro_mandant = @Mandant AND makro_formular = @NetFilter and makro_bezeichnung = @Bezeichnung", parameter);
