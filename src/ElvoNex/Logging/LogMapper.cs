@@ -46,8 +46,8 @@ INSERT ilog (ilog_datum, ilog_thread, ilog_level, ilog_logger, ilog_eintrag, ilo
 
         public override void Speichere(ServerParameter serverParameter, Log element)
         {
-            // The status is reset before every save, whatever value the caller set.
-            element.Status = ElementStatus.Unveraendert;
+            // Every log entry is a new row, whatever status the caller set.
+            element.Status = ElementStatus.Neu;
             base.Speichere(serverParameter, element);
         }
 
