@@ -171,6 +171,7 @@ namespace Implementationen
         {
             _VerzeichnisBasisOperationen = verzeichnisBasisOperationen;
             _DateiBasisOperationen = dateiBasisOperationen;
+            _Fehler = new FehlerObjekt();
             _SetDefaultSettings();
         }
 
@@ -698,7 +699,7 @@ namespace Implementationen
 
             // The message text is only added to the error list; the log entry carries the method
             // name.
-            LogSchreiber.SchreibeLogEintrag(LogLevel.Error, methode, _ServerParameter.UserId, GlobaleDefinitionen.ComputerRollen.IPOS.ToString(), null);
+            LogSchreiber.SchreibeLogEintrag(LogLevel.Error, methode, _ServerParameter?.UserId, GlobaleDefinitionen.ComputerRollen.IPOS.ToString(), null);
 
             _Fehler.Add(keinXmlWriter);
         }
