@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
-# Starts the servers the tests use, all on 127.0.0.1: MariaDB (database dbo), vsftpd on port 2121
-# and sshd (SFTP) on port 2222, both for the local user ftptest. Run as root.
+# Starts the servers the tests use, all on 127.0.0.1: MariaDB (database dbo, also as the ODBC data
+# source WinWa), vsftpd on port 2121 and sshd (SFTP) on port 2222, both for the local user ftptest.
+# Run as root.
 set -u
 cd "$(dirname "$0")/.."
 laufzeit=/tmp/elvonex-server
@@ -11,6 +12,15 @@ mysql -uroot < src/Datenbank/schema.sql || exit 1
 mysql -uroot -e "CREATE USER IF NOT EXISTS 'elvonex'@'localhost' IDENTIFIED BY 'elvonex';
   CREATE USER IF NOT EXISTS 'elvonex'@'127.0.0.1' IDENTIFIED BY 'elvonex';
   GRANT ALL ON dbo.* TO 'elvonex'@'localhost'; GRANT ALL ON dbo.* TO 'elvonex'@'127.0.0.1';" || exit 1
+
+# The ODBC data source WinWa of DbZugriffOdbc (Debian's unixodbc and odbc-mariadb).
+cat > /etc/odbc.ini <<KONF
+[WinWa]
+Driver=MariaDB Unicode
+Server=127.0.0.1
+Port=3306
+Database=dbo
+KONF
 
 id ftptest >/dev/null 2>&1 || useradd -m -s /bin/bash ftptest || exit 1
 echo 'ftptest:ftptest' | chpasswd || exit 1
