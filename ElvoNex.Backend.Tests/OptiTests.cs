@@ -36,6 +36,26 @@ namespace ElvoNex.Backend.Tests
             Assert.Equal(42, service.HoleIntWertMitDefault(Datenbank.Parameter, 101, 42));
         }
 
+        [Fact]
+        public void LiestOptionenAlsTypenOderStandardwert()
+        {
+            _Option(110, 0, "", "Text");
+            _Option(111, 0, "", "1");
+            _Option(112, 0, "", "31.01.2026");
+            _Option(113, 0, "", "abc");
+            var service = new OptiImplementation();
+
+            Assert.Equal("Text", service.HoleStringWert(Datenbank.Parameter, 110));
+            Assert.True(service.HoleBoolWert(Datenbank.Parameter, 111));
+            Assert.Equal(new DateTime(2026, 1, 31), service.HoleDateTimeWert(Datenbank.Parameter, 112));
+            Assert.Equal(0, service.HoleIntWert(Datenbank.Parameter, 113));
+            Assert.Equal("", service.HoleStringWert(Datenbank.Parameter, 119));
+            Assert.Equal(new DateTime(1900, 1, 1), service.HoleDateTimeWert(Datenbank.Parameter, 119));
+            Assert.Equal("d", service.HoleStringWertMitDefault(Datenbank.Parameter, 119, "d"));
+            Assert.True(service.HoleBoolWertMitDefault(Datenbank.Parameter, 119, true));
+            Assert.Equal(new DateTime(2000, 1, 1), service.HoleDateTimeWertMitDefault(Datenbank.Parameter, 119, new DateTime(2000, 1, 1)));
+        }
+
         private static string _Wert(short option, short userid)
         {
             return (string)Datenbank.Wert("SELECT opti_wert FROM opti WHERE opti_option = @p0 AND opti_userid = @p1", option, userid);

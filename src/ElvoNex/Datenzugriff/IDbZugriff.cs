@@ -41,25 +41,4 @@ namespace ElvoNex.Datenzugriff
 
         string PasseStatementFuerListenverarbetungAn(string sqlStat);
     }
-
-    /// <summary>
-    /// Marks the input of a stored procedure run by an SpAusfuehrer.
-    /// </summary>
-    public interface IBuchungsparameter
-    {
-    }
-
-    /// <summary>
-    /// Marks one result row of a stored procedure.
-    /// </summary>
-    public interface IBuchungsrueckgabewert
-    {
-    }
-
-    /// <summary>
-    /// Base of the query classes of the evaluations.
-    /// </summary>
-    public abstract class AbfragenBase
-    {
-    }
 }
