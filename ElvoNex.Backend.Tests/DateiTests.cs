@@ -134,6 +134,11 @@ namespace ElvoNex.Backend.Tests
             Assert.Equal(Encoding.Unicode, erkenne(new byte[] { (byte)'<', 0, (byte)'a', 0 }));
             Assert.Equal(Encoding.UTF8, erkenne(Encoding.UTF8.GetBytes("Müller")));
             Assert.Equal(Encoding.Default, erkenne(new byte[] { (byte)'M', 0xfc, (byte)'l' }));
+            Assert.Throws<NotSupportedException>(() => erkenne(new byte[] { 0, 0, 0xfe, 0xff, 0, 0, 0, 0x41 }));
+
+            var utf32 = _Datei("utf32.csv", "4001;K1;A1;S1\n4002;K2;A2;S2\n", new UTF32Encoding(false, true));
+            var artikel = new CsvDateiZerleger<EkSetArtikelDatenImport> { Trennzeichen = ';' }.Zerlege(utf32);
+            Assert.Equal(new[] { "4001", "4002" }, artikel.Select(a => a.GlnLieferant));
         }
 
         [Fact]

@@ -65,16 +65,16 @@ namespace Implementationen
                     return Encoding.UTF7;
                 }
                 
-                // FE FF 00 00 here is returned as UTF-32; the UTF-16 big-endian check below sees
+                // FF FE 00 00 is UTF-32 little endian; the UTF-16 little-endian check below sees
                 // the same first two bytes, so this order matters.
-                if (a == 0xfe && b == 0xff && c == 0 && d == 0)
+                if (a == 0xff && b == 0xfe && c == 0 && d == 0)
                 {
                     return Encoding.UTF32;
                 }
 
-                // Byte order 00 00 FF FE makes detection fail with an exception instead of a
+                // Byte order 00 00 FE FF makes detection fail with an exception instead of a
                 // fallback.
-                if (d == 0xfe && c == 0xff && b == 0 && a == 0)
+                if (c == 0xfe && d == 0xff && b == 0 && a == 0)
                 {
                     throw new NotSupportedException("The byte order mark specifies UTF-32 in big endian order, which is not supported by .NET.");
                 }
@@ -86,8 +86,6 @@ namespace Implementationen
                 var b = bytes[offset + 1];
                 var c = bytes[offset + 2];
 
-                // FF FE also starts the UTF-32 little-endian mark, which is reported as UTF-16 LE
-                // here.
                 if (a == 0xff && b == 0xfe)
                 {
                     return Encoding.Unicode; // UTF16LE
