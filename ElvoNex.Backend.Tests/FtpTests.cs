@@ -101,15 +101,15 @@ namespace ElvoNex.Backend.Tests
         public void UploadSchicktDateiUndBild(string server)
         {
             var client = new FtpClient(FtpKonfiguration.Fuer(server, "aus"));
-            // SSH.NET needs more than its packet overhead in the buffer that FtpClient sizes by the file.
             _LokaleDatei("beleg.xml", new string('b', 2000));
-            _LokaleDatei("foto.jpg", new string('f', 100));
+            _LokaleDatei("foto.jpg", new string('f', 12));
 
             Assert.False(client.Upload("A1", "beleg.xml", _Lokal, 1, Datenbank.Parameter).HatFehler());
             Assert.False(client.Upload("A1", "foto.jpg", _Lokal, 1, Datenbank.Parameter, true).HatFehler());
 
             Assert.Equal(new[] { "beleg.xml" }, _DateienAufServer("aus"));
             Assert.Equal(new[] { "foto.jpg" }, _DateienAufServer("bilder"));
+            Assert.Equal(new string('f', 12), File.ReadAllText(Path.Combine(_Server, "bilder", "foto.jpg")));
             var fehler = client.Upload("A2", "fehlt.xml", _Lokal, 1, Datenbank.Parameter).ToString();
             Assert.StartsWith("Der Auftrag für Auftragsnummer A2 kann nicht durchgeführt werden." + Environment.NewLine + "Fehler beim Dateiupload von " + Path.Combine(_Lokal, "fehlt.xml"), fehler);
         }

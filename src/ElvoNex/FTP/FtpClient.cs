@@ -506,9 +506,9 @@ namespace ElvoNex.FTP
                 var directory = ftpUri.AbsolutePath.Replace(dateiName, string.Empty).TrimEnd();
                 using (var fs = new FileStream(dateiNameMitPfad, FileMode.Open))
                 {
-                    // The SFTP buffer is capped at 1024 bytes and is smaller for shorter files. An
-                    // empty file sets the size to 0.
-                    client.BufferSize = (uint)Math.Min(fs.Length, 1024);
+                    // The SFTP buffer is 1024 bytes for every file: SSH.NET needs room for its
+                    // packet overhead, so a buffer sized by a short file would lose it.
+                    client.BufferSize = 1024;
                     client.UploadFile(fs, ftpUri.AbsolutePath);
                 }
                 var foundedFiles = client.ListDirectory(directory);
