@@ -39,6 +39,10 @@ namespace ElvoNex.Backend.Tests
             Assert.Equal((short)202, gelesen.reql_statuscode);
             Assert.Equal("Zeitüberschreitung", gelesen.reql_exception);
             Assert.Equal(1L, Datenbank.Wert("SELECT COUNT(*) FROM reql WHERE reql_statuscode IS NULL"));
+
+            Datenbank.Leere("ilog");
+            new ReqlImplementation().UpdateRequestLogForAcceptedResponse(Datenbank.Parameter, reql.reql_id, new string('x', 70000));
+            Assert.Equal("Data too long for column 'reql_exception' at row 1", Datenbank.Wert("SELECT GROUP_CONCAT(DISTINCT ilog_exception) FROM ilog"));
         }
 
         [Fact]

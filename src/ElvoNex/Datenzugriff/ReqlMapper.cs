@@ -43,7 +43,7 @@ namespace ElvoNex.Datenzugriff
 			}
 			catch (Exception ex)
 			{
-				LogSchreiber.SchreibeException(ex, _ServerParameter.UserId, "IPOS");
+				LogSchreiber.SchreibeException(ex, serverParameter.UserId, "IPOS");
                 _ErweitereAktuelleFehlermeldungenUm($"Unbekannter Fehler:\r\n{ex.Message}");
 			}
 		}
