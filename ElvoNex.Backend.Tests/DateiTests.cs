@@ -162,6 +162,18 @@ namespace ElvoNex.Backend.Tests
             ersteller.Erstelle(new List<EkSetArtikelDatenImport> { new EkSetArtikelDatenImport { GlnLieferant = "4001", KatalogNr = "K", ArtikelNr = "A", EkSet = "S" } }, datei);
 
             Assert.Equal(new[] { "Gln;Katalog;Artikel;Set", "4001;K;A;S" }, File.ReadAllLines(datei));
+
+            var arbeitsordner = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _Ordner;
+            try
+            {
+                ersteller.Erstelle(new List<EkSetArtikelDatenImport>(), "export.csv");
+            }
+            finally
+            {
+                Environment.CurrentDirectory = arbeitsordner;
+            }
+            Assert.Equal(new[] { "Gln;Katalog;Artikel;Set" }, File.ReadAllLines(Path.Combine(_Ordner, "export.csv")));
         }
 
         [Fact]

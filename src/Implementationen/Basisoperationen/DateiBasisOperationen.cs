@@ -48,7 +48,8 @@ namespace Implementationen
     {
         public bool ExistiertDasVerzeichnis(string verzeichnis)
         {
-            return Directory.Exists(verzeichnis);
+            // No folder part means the working folder, which exists.
+            return string.IsNullOrEmpty(verzeichnis) || Directory.Exists(verzeichnis);
         }
 
         public void ErstelleVerzeichnis(string verzeichnis)
