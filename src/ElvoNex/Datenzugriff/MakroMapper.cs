@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Data;
-using System.Data.SqlClient;
 using GlobaleDefinitionen;
 
 namespace ElvoNex.Datenzugriff
