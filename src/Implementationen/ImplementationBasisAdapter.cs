@@ -8,9 +8,9 @@ using GlobaleDefinitionen;
 namespace Implementationen
 {
     /// <summary>
-    /// Fault details reach WCF clients, including exception messages.
+    /// Fault details do not reach WCF clients: exceptions arrive as a general fault.
     /// </summary>
-    [ServiceBehavior(IncludeExceptionDetailInFaults = true)]
+    [ServiceBehavior(IncludeExceptionDetailInFaults = false)]
     [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
     public abstract class ImplementationBasisAdapter<T1> : IImplementation<T1>
     {

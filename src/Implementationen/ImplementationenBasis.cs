@@ -14,10 +14,10 @@ using GlobaleDefinitionen.Extensions;
 namespace Implementationen
 {
 	/// <summary>
-	/// IncludeExceptionDetailInFaults sends server exception details to WCF clients in the fault,
-	/// so the rethrown exceptions below reach callers with their messages.
+	/// IncludeExceptionDetailInFaults is off: the rethrown exceptions below reach WCF clients as a
+	/// general fault, without their messages and stack traces; the details are in the log.
 	/// </summary>
-	[ServiceBehaviorAttribute(IncludeExceptionDetailInFaults = true), AspNetCompatibilityRequirementsAttribute(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
+	[ServiceBehaviorAttribute(IncludeExceptionDetailInFaults = false), AspNetCompatibilityRequirementsAttribute(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
 	public abstract class ImplementationenBasis<T1, T2> : BehandleErgebnisExceptionBasis,
 														  IImplementation<T1>
 														  where T1 : IAbbildung

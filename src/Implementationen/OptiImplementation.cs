@@ -11,7 +11,7 @@ namespace Implementationen
     using System.Linq;
     using System.Globalization;
 
-    [ServiceBehavior(IncludeExceptionDetailInFaults = true)]
+    [ServiceBehavior(IncludeExceptionDetailInFaults = false)]
     public class OptiImplementation : ImplementationenBasis<Opti, IOptiMapper>, IOptiService
     {
         #region Properties and Constants
