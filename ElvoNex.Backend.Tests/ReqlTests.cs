@@ -78,10 +78,12 @@ namespace ElvoNex.Backend.Tests
             erster.reql_action = "ersetzt";
             erster.Status = ElementStatus.Geaendert;
             service.SpeichereOderAktualisiere(Datenbank.Parameter, erster, nachMethode);
+            erster.reql_action = "wieder ersetzt";
+            service.SpeichereOderAktualisiere(Datenbank.Parameter, erster, nachMethode);
             var neu = _Reql("PATCH", 5, "neu");
             neu.Status = ElementStatus.Unveraendert;
             service.SpeichereOderAktualisiere(Datenbank.Parameter, neu, Filterkriterium.FilterkriterienFuer<Reql>(Filtertyp.UND, Operator.Gleich, r => r.reql_method, "PATCH"));
-            Assert.Equal(new[] { "dritter", "ersetzt", "neu", "vierter" }, _Aktionen(service.HoleAlle(Datenbank.Parameter)));
+            Assert.Equal(new[] { "dritter", "neu", "vierter", "wieder ersetzt" }, _Aktionen(service.HoleAlle(Datenbank.Parameter)));
 
             service.Loesche(Datenbank.Parameter, neu);
             Assert.Throws<ArgumentException>(() => service.LoescheFuerFilter(Datenbank.Parameter, new List<Filterkriterium>()));

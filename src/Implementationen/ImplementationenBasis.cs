@@ -127,14 +127,18 @@ namespace Implementationen
 			{
 				_ErstelleBenoetigtenMapper(parameter);
 				// Only the existence of a match is checked: with no match the element is forced to
-				// Neu, otherwise its own Status is kept, so an element marked Unveraendert with an
-				// existing row is passed on as it is.
+				// Neu, otherwise to Geaendert, so the existing row is updated whatever the element's
+				// own Status was.
 				var vorhandenesElement = HoleAlleFuerFilter(parameter, filterkriterien).FirstOrDefault();
 				if (vorhandenesElement == null)
 				{
-					// An empty filter list falls back to HoleAlle, so any existing row for the
-					// user's company counts as a match and Neu is then never set.
 					element.Status = ElementStatus.Neu;
+				}
+				else
+				{
+					// An empty filter list falls back to HoleAlle, so any existing row for the
+					// user's company counts as a match.
+					element.Status = ElementStatus.Geaendert;
 				}
 
 				return Speichere(parameter, element);
