@@ -182,6 +182,8 @@ namespace ElvoNex.Backend.Tests
             var datei = Path.Combine(_Ordner, "xml", "liste.xml");
             var schreiber = new XmlDateiSchreiber();
             Assert.Equal("Kein XmlWriter bei WriteStartElement.", schreiber.WriteStartElement("zu früh").ToString());
+            // No file can be created in /proc, not even by root.
+            Assert.StartsWith("Fehler beim Erstellen der Datei:", schreiber.ErstelleDatei(Datenbank.Parameter, "/proc/liste.xml").ToString());
 
             Assert.False(schreiber.ErstelleDatei(Datenbank.Parameter, datei).HatFehler());
             schreiber.WriteDocType("liste", null, null, null);

@@ -185,6 +185,9 @@ namespace Implementationen
             // the checks below rely on.
             _PruefParameter(serverParameter,dateiname);
 
+            // A writer still open from an earlier file is closed first, so its file is released.
+            _XmlWriter?.Close();
+
             if (!_PruefeVerzeichnis())
             {
                 return _Fehler;
@@ -199,22 +202,39 @@ namespace Implementationen
             // call have no effect on the open file.
             _ErstelleSettings();
 
-            _XmlWriter = XmlWriter.Create(_Dateiname, _XmlWriterSettings);
+            try
+            {
+                _XmlWriter = XmlWriter.Create(_Dateiname, _XmlWriterSettings);
 
-            _XmlWriter.WriteStartDocument();
+                _XmlWriter.WriteStartDocument();
+            }
+            catch (Exception exception)
+            {
+                LogSchreiber.SchreibeException(exception, _ServerParameter.UserId, GlobaleDefinitionen.ComputerRollen.IPOS.ToString());
+
+                _Fehler.Add(new Fehler
+                {
+                    Fehlermeldung = String.Format("Fehler beim Erstellen der Datei: {0}", exception.Message)
+                });
+            }
 
             return _Fehler;
         }
 
         /// <summary>
-        /// Does nothing if the writer is missing or already in the error state, and then returns
-        /// the errors unchanged.
+        /// Does nothing if the writer is missing; a writer in the error state, already or after a
+        /// failed end of the document, is only closed, so its file is released.
         /// </summary>
         public FehlerObjekt EndDocumentAndClose()
         {
             if (_IstXmlWriterGueltig())
             {
                 _SchliesseDokument();
+            }
+
+            if (_XmlWriter?.WriteState == WriteState.Error)
+            {
+                _XmlWriter.Close();
             }
 
             return _Fehler;
@@ -731,7 +751,7 @@ namespace Implementationen
         private static string _EntferneUngueltigeZeichen(string strIn)
         {
             return strIn == null ? null
-                       : Regex.Replace(strIn, @"[\x01-\x08\x0B\x0C\x0E-\x1F]", "");
+                       : Regex.Replace(strIn, @"[\x00-\x08\x0B\x0C\x0E-\x1F]", "");
         }
 
     }
