@@ -62,7 +62,11 @@ namespace Implementationen
 
             // Without a stream the answer stays empty from the preparation step.
             if (responseStream != null)
-                Antwort = new StreamReader(responseStream).ReadToEnd();
+                using (var reader = new StreamReader(responseStream))
+                    Antwort = reader.ReadToEnd();
+
+            // Closing the response releases its connection for the next call.
+            _HttpWebResponse.Close();
 	    }
 
 		public string Antwort { get; private set; }
