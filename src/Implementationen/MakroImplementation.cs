@@ -41,8 +41,8 @@ namespace Implementationen
 		[OperationBehavior(Impersonation = ImpersonationOption.Allowed)]
 		public void AktualisiereMakroEintrag(ServerParameter parameter, string makroFormular, string makroBezeichnung, string makroControls)
 		{
-			// Lookup is by form, name and editor; SingleOrDefault throws if more than one row
-			// matches, for example the same user under several companies.
+			// Lookup is by form, name and editor within the caller's company (the mapper's select
+			// binds @Mandant), so at most one row matches.
 			var makro = _LadeEinMakro(parameter, makroFormular, makroBezeichnung);
 
 			if (makro == null)
