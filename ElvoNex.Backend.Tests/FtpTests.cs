@@ -93,6 +93,13 @@ namespace ElvoNex.Backend.Tests
             Assert.Matches(@"^auftrag_\d{8}_\d{6}\.csv$", _DateienLokal().Single());
             Assert.Equal(new[] { "auftrag.csv", "liesmich.txt" }, _DateienAufServer("ein"));
             Assert.Equal("id 6", konfiguration.Einstellungen.Gelesen);
+
+            // SFTP lists names without an extension too.
+            _AufServer("ein/ohnepunkt");
+            var sftp = FtpKonfiguration.Fuer("SftpTestUri", "ein/");
+            sftp.Einstellungen.Doppelte = true;
+            Assert.False(new FtpClient(sftp).Download(6, _Lokal, Datenbank.Parameter).HatFehler());
+            Assert.Contains(_DateienLokal(), d => System.Text.RegularExpressions.Regex.IsMatch(d, @"^ohnepunkt_\d{8}_\d{6}$"));
         }
 
         [Theory]

@@ -169,11 +169,11 @@ namespace ElvoNex.FTP
             // With duplicates allowed, a timestamp is inserted so each download gets a new name,
             // for example "auftrag.xml" becomes "auftrag_20240101_120000.xml". Only the text
             // before the first dot and the part between the first and second dot are kept, so
-            // "a.b.xml" becomes "a_<stamp>.b". A name without a dot throws
-            // IndexOutOfRangeException, which ends the whole download run.
+            // "a.b.xml" becomes "a_<stamp>.b". A name without a dot gets no extension:
+            // "auftrag" becomes "auftrag_<stamp>".
             const string format = "{0}_{1}.{2}";
             var ersterTeilDesDateiNamens = dateiName.Split('.')[0];
-            return string.Format(format, ersterTeilDesDateiNamens, DateTime.Now.ToString("yyyyMMdd_HHmmss"), dateiName.Split('.')[1]);
+            return string.Format(format, ersterTeilDesDateiNamens, DateTime.Now.ToString("yyyyMMdd_HHmmss"), dateiName.Split('.').ElementAtOrDefault(1)).TrimEnd('.');
         }
 
         private void _LoescheFuer(string dateiName)
