@@ -64,6 +64,9 @@ namespace ElvoNex.Backend.Tests
             _AufServer("ein/neu.csv", "a;b");
             _AufServer("ein/alt.csv");
             _LokaleDatei("OLD/alt.csv");
+            // The user ftptest cannot read this file: its download fails and leaves nothing behind.
+            _AufServer("ein/gesperrt.csv");
+            System.Diagnostics.Process.Start("chmod", "000 " + Path.Combine(_Server, "ein/gesperrt.csv")).WaitForExit();
             var client = new FtpClient(konfiguration);
             var gemeldet = new List<string>();
             client.SchreibeDenDateinamen += gemeldet.Add;
@@ -74,7 +77,7 @@ namespace ElvoNex.Backend.Tests
             Assert.Equal(new[] { "neu.csv" }, _DateienLokal());
             Assert.Equal("a;b", File.ReadAllText(Path.Combine(_Lokal, "neu.csv")));
             Assert.Equal(new[] { "neu.csv" }, gemeldet);
-            Assert.Empty(_DateienAufServer("ein"));
+            Assert.Equal(new[] { "gesperrt.csv" }, _DateienAufServer("ein"));
             Assert.Equal("task WebCamPrinterDownload", konfiguration.Einstellungen.Gelesen);
         }
 

@@ -350,8 +350,18 @@ namespace ElvoNex.FTP
                 // overwrite.
                 using (var fs = new FileStream(dateiPfad, FileMode.CreateNew))
                 {
-                    client.Connect();
-                    client.DownloadFile(ftpAdresse.AbsolutePath, fs);
+                    try
+                    {
+                        client.Connect();
+                        client.DownloadFile(ftpAdresse.AbsolutePath, fs);
+                    }
+                    catch
+                    {
+                        // An empty or partial file would count as received on the next run.
+                        fs.Close();
+                        _DateiBasisOperationen.DateiLoeschen(dateiPfad);
+                        throw;
+                    }
                 }
             }
         }
@@ -359,11 +369,21 @@ namespace ElvoNex.FTP
         private void _DownloadeDateiPerFtp(Uri ftpAdresse, string dateiPfad)
         {
             var request = _CreateFtpWebRequest(ftpAdresse, WebRequestMethods.Ftp.DownloadFile, _Konfiguration.TransferMode(), _Konfiguration.Credential());
-            var response = (FtpWebResponse)request.GetResponse();
-            Stream responseStream = response.GetResponseStream();
+            using (var response = (FtpWebResponse)request.GetResponse())
+            using (Stream responseStream = response.GetResponseStream())
             using (Stream file = File.Create(dateiPfad))
             {
-                _CopyStream(responseStream, file);
+                try
+                {
+                    _CopyStream(responseStream, file);
+                }
+                catch
+                {
+                    // A partial file would count as received on the next run.
+                    file.Close();
+                    _DateiBasisOperationen.DateiLoeschen(dateiPfad);
+                    throw;
+                }
             }
         }
 
