@@ -269,26 +269,27 @@ namespace ElvoNex.FTP
             List<string> dateiNamen = new List<string>();
             var request = _CreateFtpWebRequest(ftpAdresse, WebRequestMethods.Ftp.ListDirectory, _Konfiguration.TransferMode(), _Konfiguration.Credential());
 
-            var response = (FtpWebResponse)request.GetResponse();
-            Stream responseStream = response.GetResponseStream();
-            if (responseStream != null)
+            using (var response = (FtpWebResponse)request.GetResponse())
             {
-                // Encoding.Default is the system ANSI code page, so non-ASCII names are decoded
-                // with the local machine's code page.
-                var reader = new StreamReader(responseStream, Encoding.Default);
-                while (!reader.EndOfStream)
+                Stream responseStream = response.GetResponseStream();
+                if (responseStream != null)
                 {
-                    var dateiName = reader.ReadLine();
-                    var extension = Path.GetExtension(dateiName);
-
-                    if (_Konfiguration.PasstDieDateiEndung(extension))
+                    // Encoding.Default is the system ANSI code page, so non-ASCII names are decoded
+                    // with the local machine's code page.
+                    using (var reader = new StreamReader(responseStream, Encoding.Default))
                     {
-                        dateiNamen.Add(dateiName);
+                        while (!reader.EndOfStream)
+                        {
+                            var dateiName = reader.ReadLine();
+                            var extension = Path.GetExtension(dateiName);
+
+                            if (_Konfiguration.PasstDieDateiEndung(extension))
+                            {
+                                dateiNamen.Add(dateiName);
+                            }
+                        }
                     }
                 }
-
-                reader.Close();
-                response.Close();
             }
             return dateiNamen;
         }
@@ -438,12 +439,14 @@ namespace ElvoNex.FTP
         private void _LoescheDateiPerFtp(Uri ftpAdresse)
         {
             var request = _CreateFtpWebRequest(ftpAdresse, WebRequestMethods.Ftp.DeleteFile, _Konfiguration.TransferMode(), _Konfiguration.Credential());
-            var response = (FtpWebResponse)request.GetResponse();
-            // A rejected FTP delete normally arrives as a WebException thrown by GetResponse, not
-            // as a status code; this branch only logs other non-OK replies.
-            if (response.StatusCode != FtpStatusCode.FileActionOK)
+            using (var response = (FtpWebResponse)request.GetResponse())
             {
-                LogSchreiber.SchreibeLogEintrag(LogLevel.Error, "Datei konnte nicht vom FTP Server gelöscht werden! Username: " + _Konfiguration.Credential().UserName + " Datei: " + ftpAdresse + " ResponseStatusCode: " + response.StatusCode, _ServerParameter.UserId, "Edifact");
+                // A rejected FTP delete normally arrives as a WebException thrown by GetResponse, not
+                // as a status code; this branch only logs other non-OK replies.
+                if (response.StatusCode != FtpStatusCode.FileActionOK)
+                {
+                    LogSchreiber.SchreibeLogEintrag(LogLevel.Error, "Datei konnte nicht vom FTP Server gelöscht werden! Username: " + _Konfiguration.Credential().UserName + " Datei: " + ftpAdresse + " ResponseStatusCode: " + response.StatusCode, _ServerParameter.UserId, "Edifact");
+                }
             }
         }
 
