@@ -102,8 +102,8 @@ namespace ElvoNex.FTP
         protected virtual void _WriteFileToRequestStream(string datei, FtpWebRequest request)
         {
             using (var quelle = File.OpenRead(datei))
+            using (var stream = request.GetRequestStream())
             {
-                var stream = request.GetRequestStream();
                 const int bufferSize = 1024;
                 int laenge;
                 var readBytes = Math.Min(quelle.Length, bufferSize);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Net;
-using System.Text;
 using Implementationen;
 using GlobaleDefinitionen;
 
@@ -22,21 +21,23 @@ namespace ElvoNex.FTP
         }
 
         /// <summary>
-        /// Reads the file as text in the system default encoding and encodes it back to bytes.
+        /// Reads the file's bytes unchanged, so pictures and any text encoding arrive as they are.
         /// ContentLength is set before GetRequestStream because the request headers are fixed once
         /// the stream is obtained.
         /// </summary>
         protected override void _WriteFileToRequestStream(string datei, FtpWebRequest request)
         {
-            using (var sr = new StreamReader(datei, Encoding.Default))
+            using (var sr = new BinaryReader(File.OpenRead(datei)))
             {
-                var fileContents = Encoding.Default.GetBytes(sr.ReadToEnd());
+                var fileContents = sr.ReadBytes((int)sr.BaseStream.Length);
                 sr.Close();
                 request.ContentLength = fileContents.Length;
 
-                var requestStream = request.GetRequestStream();
-                requestStream.Write(fileContents, 0, fileContents.Length);
-                requestStream.Close();
+                using (var requestStream = request.GetRequestStream())
+                {
+                    requestStream.Write(fileContents, 0, fileContents.Length);
+                    requestStream.Close();
+                }
             }
         }
     }
