@@ -55,6 +55,13 @@ namespace ElvoNex.Backend.Tests
             Assert.Equal("SELECT ?, ?", befehl.CommandText);
             Assert.Equal(new object[] { "p1", "zwei", "p2", 1 }, befehl.Parameters.Cast<IDataParameter>().SelectMany(p => new[] { p.ParameterName, p.Value }));
             Assert.Throws<InvalidDataException>(() => odbc.SortiereParameterFuerStatement("SELECT @C", new[] { a }));
+
+            // Unsorted, with a parameter the statement does not name.
+            befehl = odbc.HoleCommand(Datenbank.Parameter, "SELECT @B, @A", new[] { odbc.ErzeugeParameter("@A", 1), odbc.ErzeugeParameter("@C", 3), odbc.ErzeugeParameter("@B", "zwei") });
+            Assert.Equal(new object[] { "zwei", 1 }, befehl.Parameters.Cast<IDataParameter>().Select(p => p.Value));
+            // A name used twice, and one that begins another.
+            var abfragen = new AbfragenAusfuehrer(odbc);
+            Assert.Equal("bab", abfragen.ErmittleWertAusStatement(Datenbank.Parameter, "SELECT CONCAT(@FP10, @FP1, @FP10)", new[] { odbc.ErzeugeParameter("@FP1", "a"), odbc.ErzeugeParameter("@FP10", "b") }));
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using GlobaleDefinitionen.Extensions;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GlobaleDefinitionen;
 
 namespace ElvoNex.Datenzugriff
@@ -206,7 +207,7 @@ namespace ElvoNex.Datenzugriff
             if (parameter != null && parameter.Length > 0)
                 {
                 // ODBC binds parameters by position, so each name in the statement becomes "?" and
-                // the parameters are renamed to p1, p2 and so on in the order they occur.
+                // the parameters are put in the order they occur and renamed to p1, p2 and so on.
                 _PasseParameterlisteUndStatementAn(ref selectCommand, ref parameter);
                 }
             var resultSelectCommand = new OdbcCommand(selectCommand, _HoleSqlConnection());
@@ -221,19 +222,27 @@ namespace ElvoNex.Datenzugriff
         private void _PasseParameterlisteUndStatementAn(ref string selectCommand, ref IDataParameter[] parameter)
             {
             var test = ErzeugeSortierteListeDerParameter(parameter, selectCommand);
-            selectCommand = _BenenneParameterInStatementUndParameterlisteUm(parameter, selectCommand, test);
+            selectCommand = _BenenneParameterInStatementUndParameterlisteUm(ref parameter, selectCommand, test);
             }
 
-        private string _BenenneParameterInStatementUndParameterlisteUm(IDataParameter[] parameter, string selectCommand, SortedDictionary<int, int> test)
+        private string _BenenneParameterInStatementUndParameterlisteUm(ref IDataParameter[] parameter, string selectCommand, SortedDictionary<int, int> test)
             {
             var parameterIndex = 1;
+            var geordneteParameter = new List<IDataParameter>();
             foreach (var parameterReihenfolge in test)
                 {
-                // Only the first occurrence is replaced, so a name repeated in the statement stays
-                // as it is after the first.
-                selectCommand = ReplaceFirst(selectCommand, parameter[parameterReihenfolge.Value].ParameterName, "?");
-                parameter[parameterReihenfolge.Value].ParameterName = "p" + (parameterIndex++);
+                // Each occurrence, in the statement's order, becomes "?" and gets its own
+                // parameter: a name used again binds a copy. Parameters the statement does not
+                // name are left out.
+                var aktuellerParameter = parameter[parameterReihenfolge.Value];
+                selectCommand = ReplaceFirst(selectCommand, aktuellerParameter.ParameterName, "?");
+                geordneteParameter.Add(geordneteParameter.Contains(aktuellerParameter) ? (IDataParameter)((ICloneable)aktuellerParameter).Clone() : aktuellerParameter);
                 }
+            foreach (var geordneterParameter in geordneteParameter)
+                {
+                geordneterParameter.ParameterName = "p" + (parameterIndex++);
+                }
+            parameter = geordneteParameter.ToArray();
             return selectCommand;
             }
 
@@ -255,19 +264,22 @@ namespace ElvoNex.Datenzugriff
             for (int parameterIndex = 0; parameterIndex < parameter.Length; parameterIndex++)
                 {
                 var controlParameter = parameter[parameterIndex];
-                var controlParameterIndex = selectCommand.IndexOf(controlParameter.ParameterName);
-
-                // A match at position 0 is ignored as well as no match, since a statement does not
-                // begin with a parameter.
-                if (controlParameterIndex > 0)
+                // Every occurrence of the whole name counts, so @a does not match inside @ab.
+                foreach (Match treffer in Regex.Matches(selectCommand, Regex.Escape(controlParameter.ParameterName) + @"(?!\w)"))
                     {
-                    // Two parameters whose names first occur at the same position, for example @a
-                    // and @ab, cannot be told apart.
-                    if (currentParameter.ContainsKey(controlParameterIndex))
+                    var controlParameterIndex = treffer.Index;
+
+                    // A match at position 0 is ignored, since a statement does not begin with a
+                    // parameter.
+                    if (controlParameterIndex > 0)
                         {
-                        throw new InvalidDataException(string.Format("Feldname '{0}' schon in Parameterliste vorhanden.", controlParameter.ParameterName));
+                        // The same name twice in the parameter list cannot be told apart.
+                        if (currentParameter.ContainsKey(controlParameterIndex))
+                            {
+                            throw new InvalidDataException(string.Format("Feldname '{0}' schon in Parameterliste vorhanden.", controlParameter.ParameterName));
+                            }
+                        currentParameter.Add(controlParameterIndex, parameterIndex);
                         }
-                    currentParameter.Add(controlParameterIndex, parameterIndex);
                     }
                 }
             return currentParameter;
