@@ -118,13 +118,10 @@ namespace ElvoNex.Backend.Tests
                     Filterkriterium.FilterkriteriumFuer(Filtertyp.UND, Operator.Gleich, "aktiv", true),
                     Filterkriterium.FilterkriteriumFuer(Filtertyp.UND, Operator.SelectIn, "wert", new object[] { 1, "a", null }),
                     Filterkriterium.FilterkriteriumFuer(Filtertyp.UND, Operator.IstNull, "leer", null),
+                    Filterkriterium.FilterkriteriumFuer(Filtertyp.UND, Operator.Gleich, "datum", new DateTime(2026, 1, 31, 10, 5, 0)),
                 });
-                Assert.Equal("name = 'O''Neil' AND preis = 3.5 AND aktiv = 1 AND wert IN (1,'a',null) AND leer IS NULL", wandler.WhereStatement);
+                Assert.Equal("name = 'O''Neil' AND preis = 3.5 AND aktiv = 1 AND wert IN (1,'a',null) AND leer IS NULL AND datum = '2026/01/31T10:05:00'", wandler.WhereStatement);
                 Assert.Empty(wandler.Parameterliste);
-
-                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-                wandler.Wandle(new List<Filterkriterium> { Filterkriterium.FilterkriteriumFuer(Filtertyp.UND, Operator.Gleich, "datum", new DateTime(2026, 1, 31, 10, 5, 0)) });
-                Assert.Equal("datum = '2026/01/31T10:05:00'", wandler.WhereStatement);
             }
             finally
             {

@@ -58,7 +58,8 @@ namespace ElvoNex.Datenzugriff
             var zeitWert = (wert as DateTime?);
             if (zeitWert.HasValue)
                 {
-                return string.Format("'{0}'", zeitWert.Value.ToString("yyyy/MM/ddTHH:mm:ss"));
+                // The invariant culture keeps "/" as the date separator whatever the current culture.
+                return string.Format("'{0}'", zeitWert.Value.ToString("yyyy/MM/ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                 }
 
             var zeichenketteWert = (wert as String);
@@ -69,9 +70,9 @@ namespace ElvoNex.Datenzugriff
                 return string.Format("'{0}'", zeichenketteWert.Replace("'", "''"));
                 }
 
-            if(wert is decimal)
+            if(wert is decimal || wert is double || wert is float)
                 {
-                // A culture that formats 3.5m as "3,5" would give an SQL list separator, so the
+                // A culture that formats 3.5 as "3,5" would give an SQL list separator, so the
                 // comma becomes a point.
                 return wert.ToString().Replace(',','.');
                 }
