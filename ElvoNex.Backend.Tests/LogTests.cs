@@ -30,8 +30,9 @@ namespace ElvoNex.Backend.Tests
         {
             LogSchreiber.SchreibeLogEintrag(LogLevel.Debug, "nur mit MySqlLoggingAktiviert", "tester");
             LogSchreiber.SchreibeLogEintrag(LogLevel.Error, "INSERT ILOG (x)", "tester");
-            LogSchreiber.SchreibeLogEintrag(LogLevel.Immer, "unbekannte Stufe", "tester");
             Assert.Equal(0L, _Anzahl());
+            LogSchreiber.SchreibeLogEintrag(LogLevel.Immer, "immer", "tester");
+            Assert.Equal("FATAL", Datenbank.Wert("SELECT ilog_level FROM ilog WHERE ilog_eintrag = 'immer'"));
 
             LogSchreiber.MySqlLoggingAktiviert = true;
             try

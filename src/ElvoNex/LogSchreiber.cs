@@ -133,6 +133,8 @@ namespace ElvoNex
                         logging.Error(eintrag, exception);
                         break;
                     case LogLevel.FatalError:
+                    // Immer, above FatalError, is written at the highest level the logger has.
+                    case LogLevel.Immer:
                         logging.Fatal(eintrag, exception);
                         break;
                     default:

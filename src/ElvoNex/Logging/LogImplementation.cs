@@ -115,6 +115,7 @@ namespace ElvoNex.Logging
                 case LogLevel.Error:
                     return "ERROR";
                 case LogLevel.FatalError:
+                case LogLevel.Immer:
                     return "FATAL";
                 default:
                     // An unknown level throws here. _Schreibe catches that, so the entry is lost.
