@@ -51,7 +51,7 @@ namespace ElvoNex.Logging
 
         public FehlerObjekt SchreibeLogEintragUndGebeFehlerObjektZurueck(ServerParameter parameter, FehlerObjekt fehler, string logger = "IPOS")
         {
-            SchreibeLogEintrag(LogLevel.Error, fehler.ToString(), parameter.UserId);
+            SchreibeLogEintrag(LogLevel.Error, fehler.ToString(), parameter.UserId, logger);
             return fehler;
         }
 
