@@ -14,6 +14,11 @@ namespace ElvoNex.Backend.Tests
             public int refk_schluessel { get; set; }
         }
 
+        public class FalscherTyp
+        {
+            public string refk_schluessel { get; set; }
+        }
+
         public AbfragenTests()
         {
             Datenbank.Leere("refk");
@@ -46,6 +51,20 @@ namespace ElvoNex.Backend.Tests
                 Assert.True(reader.Read());
                 Assert.Equal(40, abfragen.ErmittleWert<int>(reader, "refk_schluessel"));
             }
+        }
+
+        [Fact]
+        public void FehlerSchliessenDieVerbindungUndErreichenDenAufrufer()
+        {
+            var db = new DbZugriffMySql();
+            var abfragen = new AbfragenAusfuehrer(db);
+            var keine = new IDataParameter[0];
+
+            Assert.ThrowsAny<System.Exception>(() => abfragen.FuehreStatementAus(Datenbank.Parameter, "INSERT refk VALUES (1, 'a', 1)", keine));
+            Assert.Equal(ConnectionState.Closed, db.HoleConnection(Datenbank.Parameter).State);
+            Assert.ThrowsAny<System.Exception>(() => abfragen.ErmittleWertAusStatement(Datenbank.Parameter, "SELECT fehlt FROM refk", keine));
+            Assert.Equal(ConnectionState.Closed, db.HoleConnection(Datenbank.Parameter).State);
+            Assert.ThrowsAny<System.Exception>(() => abfragen.ErmittleObjektAusStatement<FalscherTyp>(Datenbank.Parameter, "SELECT refk_schluessel FROM refk", keine));
         }
 
         [Fact]

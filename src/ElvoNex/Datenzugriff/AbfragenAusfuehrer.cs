@@ -189,9 +189,10 @@ namespace ElvoNex.Datenzugriff
     public IDataReader ErstelleReader(ServerParameter serverParameter, string selectStatement
       , IDataParameter[] parameters, System.Data.CommandType commandTyp = System.Data.CommandType.Text)
     {
+      IDbCommand command = null;
       try
       {
-        var command = this._ErzeugeCommand(serverParameter, selectStatement, parameters, commandTyp);
+        command = this._ErzeugeCommand(serverParameter, selectStatement, parameters, commandTyp);
 
         var reader = command.ExecuteReader(_ErmittleCommandBehavior());
         // A new reader replaces the known columns and clears the cached property list, so the next
@@ -203,8 +204,9 @@ namespace ElvoNex.Datenzugriff
       catch (Exception ex)
       {
         // The log entry contains the statement and every parameter value in plain text; the
-        // exception is rethrown unchanged.
+        // connection opened for the command is closed and the exception is rethrown unchanged.
         LogSchreiber.SchreibeLogEintrag(LogLevel.Error, $"{selectStatement} {_ErstelleParameterliste(parameters)}", serverParameter.UserId, "IPOS", ex);
+        if (command != null) _CloseConnection(command);
         throw;
       }
     }
@@ -238,12 +240,13 @@ namespace ElvoNex.Datenzugriff
     /// <returns>Die Anzahl an Veränderungen</returns>
     public int FuehreStatementAus(ServerParameter serverParameter, string statement , IDataParameter[] parameter, System.Data.CommandType commandTyp = System.Data.CommandType.Text)
     {
+      IDbCommand command = null;
       try
       {
-        var command = _ErzeugeCommand(serverParameter, statement, parameter, commandTyp);
+        command = _ErzeugeCommand(serverParameter, statement, parameter, commandTyp);
         var result = command.ExecuteNonQuery();
-        // The connection is only closed outside a transaction and only after a successful run; on
-        // an exception it stays as it was.
+        // The connection is only closed outside a transaction, after a successful run as well as
+        // on an exception.
         this._CloseConnection(command);
         return result;
       }
@@ -251,6 +254,7 @@ namespace ElvoNex.Datenzugriff
       {
         var paraListe = statement + _ErstelleParameterliste(parameter);
         LogSchreiber.SchreibeLogEintrag(LogLevel.Error, paraListe, serverParameter.UserId, "IPOS", ex);
+        if (command != null) _CloseConnection(command);
         throw;
       }
     }
@@ -283,9 +287,10 @@ namespace ElvoNex.Datenzugriff
     public object ErmittleWertAusStatement(ServerParameter serverParameter, string statement
       , IDataParameter[] parameter, System.Data.CommandType commandTyp = System.Data.CommandType.Text)
     {
+      IDbCommand dbCommand = null;
       try
       {
-        var dbCommand = _ErzeugeCommand(serverParameter, statement, parameter, commandTyp);
+        dbCommand = _ErzeugeCommand(serverParameter, statement, parameter, commandTyp);
         var result = dbCommand.ExecuteScalar();
         _CloseConnection(dbCommand);
 
@@ -294,6 +299,7 @@ namespace ElvoNex.Datenzugriff
       catch (Exception ex)
       {
         LogSchreiber.SchreibeLogEintrag(LogLevel.Error, statement + _ErstelleParameterliste(parameter), serverParameter.UserId, "IPOS", ex);
+        if (dbCommand != null) _CloseConnection(dbCommand);
         throw;
       }
     }
@@ -377,9 +383,10 @@ namespace ElvoNex.Datenzugriff
       }
       catch (Exception ex)
       {
-        // Mapping errors are logged and swallowed; the caller then receives null instead of a
-        // list.
+        // Mapping errors are logged and rethrown, so the caller never takes a partial result for
+        // the whole.
         LogSchreiber.SchreibeException(ex, serverParameter.UserId, "IPOS");
+        throw;
       }
       finally
       {
@@ -389,8 +396,6 @@ namespace ElvoNex.Datenzugriff
         // Cleared so a later mapping of a different type does not reuse this column list.
         _AuszuleseneSpalten = null;
       }
-
-      return null;
     }
 
     /// <summary>
