@@ -39,6 +39,7 @@ namespace ElvoNex.Backend.Tests
             var parameter = new[] { abfragen.ErzeugeParameter("@Tabelle", "b") };
             Assert.Equal(1, abfragen.FuehreStatementAus(Datenbank.Parameter, "UPDATE refk SET refk_schluessel = 21 WHERE refk_tabelle = @Tabelle", parameter));
             Assert.Equal(21, abfragen.ErmittleWertAusStatement(Datenbank.Parameter, "SELECT refk_schluessel FROM refk WHERE refk_tabelle = @Tabelle", new[] { abfragen.ErzeugeParameter("@Tabelle", "b") }));
+            Assert.IsType<System.DateTime>(abfragen.ErmittleWertAusStatement(Datenbank.Parameter, "SELECT GetDate()", new IDataParameter[0]));
 
             using (var reader = abfragen.ErstelleReader(Datenbank.Parameter, select, mandant))
             {

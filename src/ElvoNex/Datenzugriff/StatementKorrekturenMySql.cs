@@ -31,6 +31,8 @@ namespace ElvoNex.Datenzugriff
 			selectCommand = selectCommand.Replace("Getdate()", "NOW()");
 			selectCommand = selectCommand.Replace("getdate ()", "NOW()");
 			selectCommand = selectCommand.Replace("getdate()", "NOW()");
+			// Any other spelling, such as "GetDate()", which _EnthaeltGetDate also finds.
+			selectCommand = System.Text.RegularExpressions.Regex.Replace(selectCommand, @"GETDATE ?\(\)", "NOW()", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 			return selectCommand;
 		}
 
@@ -86,8 +88,8 @@ namespace ElvoNex.Datenzugriff
 		}
 
 		/// <summary>
-		/// Only these four spellings are matched, so "Exec" stays unchanged. Replace swaps every
-		/// occurrence in the text, not just the first.
+		/// For these four spellings Replace swaps every occurrence in the text, not just the first;
+		/// any other spelling, such as "Exec", is replaced at the start only.
 		/// </summary>
 		private string _ErzeugeAufrufMitCallStattExec(string statement)
 		{
@@ -99,7 +101,7 @@ namespace ElvoNex.Datenzugriff
 				return statement.Replace("execute ", "CALL ");
 			if (statement.StartsWith("EXECUTE "))
 				return statement.Replace("EXECUTE ", "CALL ");
-			return statement;
+			return System.Text.RegularExpressions.Regex.Replace(statement, "^EXEC(UTE)? ", "CALL ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 		}
 
 		private string _UmschliesseParameterlisteMitKlammern(string statement)
