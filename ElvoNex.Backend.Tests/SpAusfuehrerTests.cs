@@ -70,6 +70,13 @@ namespace ElvoNex.Backend.Tests
             Assert.Equal("Fehler 7", new TestErrorCode(new ErrorCodeUebersetzer()).Execute(Datenbank.Parameter, new Buchung { Code = 7 }).Buchungsfehler.ToString());
             Assert.Equal("Die Filialverschiebung ist nicht möglich (Fehlercode 12).",
                 new TestErrorCode(new ErrorCodeUebersetzerFilialverschiebung()).Execute(Datenbank.Parameter, new Buchung { Code = 12 }).Buchungsfehler.ToString());
+
+            // A row that cannot be read leaves the connection free for the next call.
+            var ausfuehrer = new TestErrorCode(new ErrorCodeUebersetzer());
+            Datenbank.Fuehre("CREATE OR REPLACE PROCEDURE sp_Test_ErrorCode (IN Code TINYINT UNSIGNED) SELECT 'kein Code' AS ErrorCode, '' AS ErrorText");
+            Assert.True(ausfuehrer.Execute(Datenbank.Parameter, new Buchung { Code = 1 }).Buchungsfehler.HatFehler());
+            Datenbank.Fuehre("CREATE OR REPLACE PROCEDURE sp_Test_ErrorCode (IN Code TINYINT UNSIGNED) SELECT Code AS ErrorCode, CONCAT('Fehler ', Code) AS ErrorText");
+            Assert.Equal("Fehler 3", ausfuehrer.Execute(Datenbank.Parameter, new Buchung { Code = 3 }).Buchungsfehler.ToString());
         }
     }
 }

@@ -32,11 +32,16 @@ namespace ElvoNex.Datenzugriff
 		{
 			var reader = _Abfrage.ErstelleReader(serverParameter, _SpAufruf, spParameter, CommandType.StoredProcedure);
 			IList<T1> dataList = new List<T1>();
-			// Reads all rows before the reader is closed. An empty result set yields an empty
-			// list, not null.
-			_LiesDatenInListeAus(reader, dataList);
-
-			reader.Close();
+			// Reads all rows before the reader is closed, also when reading a row fails. An empty
+			// result set yields an empty list, not null.
+			try
+			{
+				_LiesDatenInListeAus(reader, dataList);
+			}
+			finally
+			{
+				reader.Close();
+			}
 			return _ErzeugeRueckgabewert(dataList);
 		}
 
