@@ -51,6 +51,15 @@ namespace ElvoNex.Backend.Tests
                 throw new InvalidOperationException("kaputt");
             });
             Assert.Contains("kaputt", ergebnis.ToString());
+
+            // Work without errors whose transaction is rolled back before the commit.
+            ergebnis = session.FuehreInTransaktionAus(db =>
+            {
+                _Speichere(db, "abgebrochen");
+                System.Transactions.Transaction.Current.Rollback();
+                return new FehlerObjekt();
+            });
+            Assert.True(ergebnis.HatFehler());
             Assert.Equal("aussen,innen", _Aktionen());
         }
     }

@@ -43,9 +43,11 @@ namespace ElvoNex.Datenzugriff
                 {
                 try
                     {
+                    // Counted before the scope is created, so the finally below balances it on
+                    // every path.
+                    _TransactionCount++;
                     using (var transaction = _CreateTransactionScope())
                         {
-                        _TransactionCount++;
                         using (var dbZugriff = ErzeugeDbZugriff())
                             {
                             _DbZugriff = dbZugriff;
@@ -71,8 +73,9 @@ namespace ElvoNex.Datenzugriff
                     LogSchreiber.SchreibeLogEintrag(LogLevel.Error, "Es ist ein Fehler in einer Transaktion aufgetreten.", "IPOS", "", exception);
 
                     // An error result from func takes precedence over a generic error object built
-                    // from the exception.
-                    if (result != null)
+                    // from the exception; a result without errors does not, as the work was rolled
+                    // back.
+                    if (result != null && result.HatFehler())
                         return result;
 
                     return _ErzeugeFehlerObjektFuer(exception);
@@ -83,7 +86,8 @@ namespace ElvoNex.Datenzugriff
                 // Runs on every path so the nesting count drops back to zero even when func
                 // throws.
                 _TransactionCount--;
-                _DbZugriff.TransaktionBeendet();
+                // Null when the scope or the database access could not be created.
+                _DbZugriff?.TransaktionBeendet();
                 _DbZugriff = null;
                 }
             }
