@@ -328,7 +328,8 @@ namespace ElvoNex.Datenzugriff
             _ListenVerarbeitung.Initialisiere(_ServerParameter, Abfragen.MaxUpdateStat, Abfragen.MaxParameter,
                 Abfragen.MaxVersuche, _SqlUpdate);
             
-            var listeGeandert = elemente.Where(x => x.Status != ElementStatus.Neu).ToList();
+            // Only changed elements are updated, as in Speichere.
+            var listeGeandert = elemente.Where(x => x.Status == ElementStatus.Geändert).ToList();
             _VerarbeiteListe(serverParameter, listeGeandert);
         }
 
