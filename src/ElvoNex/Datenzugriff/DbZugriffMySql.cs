@@ -206,7 +206,8 @@ namespace ElvoNex.Datenzugriff
 			}
 			var valuesPos = sqlStat.IndexOf("VALUES (", StringComparison.CurrentCultureIgnoreCase);
 			var umformuliert = sqlStat.Substring(valuesPos);
-			umformuliert = umformuliert.Replace("VALUES", ",");
+			// The keyword is found in any letter case, so it is replaced by its position.
+			umformuliert = "," + umformuliert.Substring("VALUES".Length);
 			return umformuliert;
 		}
 
