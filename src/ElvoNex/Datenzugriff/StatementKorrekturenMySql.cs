@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+
 namespace ElvoNex.Datenzugriff
 {
 	/// <summary>
@@ -32,7 +34,7 @@ namespace ElvoNex.Datenzugriff
 			selectCommand = selectCommand.Replace("getdate ()", "NOW()");
 			selectCommand = selectCommand.Replace("getdate()", "NOW()");
 			// Any other spelling, such as "GetDate()", which _EnthaeltGetDate also finds.
-			selectCommand = System.Text.RegularExpressions.Regex.Replace(selectCommand, @"GETDATE ?\(\)", "NOW()", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+			selectCommand = Regex.Replace(selectCommand, @"GETDATE ?\(\)", "NOW()", RegexOptions.IgnoreCase);
 			return selectCommand;
 		}
 
@@ -101,7 +103,7 @@ namespace ElvoNex.Datenzugriff
 				return statement.Replace("execute ", "CALL ");
 			if (statement.StartsWith("EXECUTE "))
 				return statement.Replace("EXECUTE ", "CALL ");
-			return System.Text.RegularExpressions.Regex.Replace(statement, "^EXEC(UTE)? ", "CALL ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+			return Regex.Replace(statement, "^EXEC(UTE)? ", "CALL ", RegexOptions.IgnoreCase);
 		}
 
 		private string _UmschliesseParameterlisteMitKlammern(string statement)
