@@ -100,7 +100,6 @@ namespace ElvoNex.Datenzugriff
 
 		protected override void _PruefeSchluesselFelder(Reql element)
 		{
-			var _t = element.reql_id;
 		}
 
 		protected override IDataParameter[] _ErstelleParameterListeFuerSpeicherung(Reql element)
