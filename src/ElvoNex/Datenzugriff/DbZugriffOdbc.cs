@@ -94,7 +94,7 @@ namespace ElvoNex.Datenzugriff
 
                 var dateTimeParameter = (DateTime) parameterWert;
                 // Milliseconds are cut off, so 12:00:00.750 becomes 12:00:00.
-                parameterWert = dateTimeParameter.AddMilliseconds(((DateTime) parameterWert).Millisecond*-1);
+                parameterWert = dateTimeParameter.AddMilliseconds(dateTimeParameter.Millisecond*-1);
                 }
 
             return new OdbcParameter(parameterString, type)
@@ -142,7 +142,7 @@ namespace ElvoNex.Datenzugriff
         public IDataParameter[ ] SortiereParameterFuerStatement(string selectStatement, IDataParameter[] parameter)
             {
             IList<String> parameterNamen = selectStatement.ErmittleSqlParameter();
-            var tmpParameter = new List<IDataParameter>();
+            var sortierteParameter = new List<IDataParameter>();
 
             foreach (var name in parameterNamen)
                 {
@@ -155,13 +155,13 @@ namespace ElvoNex.Datenzugriff
                     throw new InvalidDataException();
                     }
 
-                if (!tmpParameter.Contains(x => x.ParameterName.Equals(name)))
+                if (!sortierteParameter.Contains(x => x.ParameterName.Equals(name)))
                     {
-                    tmpParameter.Add(currentParameter);
+                    sortierteParameter.Add(currentParameter);
                     }
                 }
 
-            return tmpParameter.ToArray();
+            return sortierteParameter.ToArray();
             }
 
         public IDbConnection HoleConnection(ServerParameter serverParameter)
@@ -221,15 +221,15 @@ namespace ElvoNex.Datenzugriff
 
         private void _PasseParameterlisteUndStatementAn(ref string selectCommand, ref IDataParameter[] parameter)
             {
-            var test = ErzeugeSortierteListeDerParameter(parameter, selectCommand);
-            selectCommand = _BenenneParameterInStatementUndParameterlisteUm(ref parameter, selectCommand, test);
+            var parameterPositionen = ErzeugeSortierteListeDerParameter(parameter, selectCommand);
+            selectCommand = _BenenneParameterInStatementUndParameterlisteUm(ref parameter, selectCommand, parameterPositionen);
             }
 
-        private string _BenenneParameterInStatementUndParameterlisteUm(ref IDataParameter[] parameter, string selectCommand, SortedDictionary<int, int> test)
+        private string _BenenneParameterInStatementUndParameterlisteUm(ref IDataParameter[] parameter, string selectCommand, SortedDictionary<int, int> parameterPositionen)
             {
             var parameterIndex = 1;
             var geordneteParameter = new List<IDataParameter>();
-            foreach (var parameterReihenfolge in test)
+            foreach (var parameterReihenfolge in parameterPositionen)
                 {
                 // Each occurrence, in the statement's order, becomes "?" and gets its own
                 // parameter: a name used again binds a copy. Parameters the statement does not
@@ -260,29 +260,29 @@ namespace ElvoNex.Datenzugriff
 
         private SortedDictionary<int, int> ErzeugeSortierteListeDerParameter(IDataParameter[] parameter, string selectCommand)
             {
-            var currentParameter = new SortedDictionary<int, int>();
+            var parameterPositionen = new SortedDictionary<int, int>();
             for (int parameterIndex = 0; parameterIndex < parameter.Length; parameterIndex++)
                 {
-                var controlParameter = parameter[parameterIndex];
+                var aktuellerParameter = parameter[parameterIndex];
                 // Every occurrence of the whole name counts, so @a does not match inside @ab.
-                foreach (Match treffer in Regex.Matches(selectCommand, Regex.Escape(controlParameter.ParameterName) + @"(?!\w)"))
+                foreach (Match treffer in Regex.Matches(selectCommand, Regex.Escape(aktuellerParameter.ParameterName) + @"(?!\w)"))
                     {
-                    var controlParameterIndex = treffer.Index;
+                    var position = treffer.Index;
 
                     // A match at position 0 is ignored, since a statement does not begin with a
                     // parameter.
-                    if (controlParameterIndex > 0)
+                    if (position > 0)
                         {
                         // The same name twice in the parameter list cannot be told apart.
-                        if (currentParameter.ContainsKey(controlParameterIndex))
+                        if (parameterPositionen.ContainsKey(position))
                             {
-                            throw new InvalidDataException(string.Format("Feldname '{0}' schon in Parameterliste vorhanden.", controlParameter.ParameterName));
+                            throw new InvalidDataException(string.Format("Feldname '{0}' schon in Parameterliste vorhanden.", aktuellerParameter.ParameterName));
                             }
-                        currentParameter.Add(controlParameterIndex, parameterIndex);
+                        parameterPositionen.Add(position, parameterIndex);
                         }
                     }
                 }
-            return currentParameter;
+            return parameterPositionen;
             }
 
         public void SetzeCommandTimeout(Int32 commandTimeoutInSekunden)
