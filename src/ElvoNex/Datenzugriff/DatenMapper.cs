@@ -113,8 +113,7 @@ namespace ElvoNex.Datenzugriff
         {
             _PruefeServerParameter(parameter);
             _Initialisiere();
-            var result = _FuehreSqlStatementAus(parameter, _SqlSelectKurzliste);
-            return result;
+            return _FuehreSqlStatementAus(parameter, _SqlSelectKurzliste);
         }
 
         public virtual ObservableCollection<T1> HoleSuchergebnis(ServerParameter serverParameter, string suchText,
@@ -133,7 +132,7 @@ namespace ElvoNex.Datenzugriff
                 p.Add(Abfragen.ErzeugeParameter("@Filter", filter));
             }
 
-            filter = (string.IsNullOrEmpty(filter) ? string.Empty : " AND " + filter + " ");
+            filter = string.IsNullOrEmpty(filter) ? string.Empty : " AND " + filter + " ";
 
             return _FuehreSqlStatementAus(serverParameter, p.ToArray(),
                         string.Format(_SqlSelectSuchergebnis, maximaleAnzahlTreffer, filter));
@@ -259,8 +258,7 @@ namespace ElvoNex.Datenzugriff
 
         protected virtual Dictionary<string, object> _ErstelleParameterliste()
         {
-            Dictionary<string, object> parameterliste = _FilterWandler.Parameterliste;
-            return parameterliste;
+            return _FilterWandler.Parameterliste;
         }
 
         public virtual void Loesche(ServerParameter serverParameter, T1 element, string sqlStatement)

@@ -55,8 +55,7 @@ namespace ElvoNex.Datenzugriff
 
         public virtual T1 ErzeugeDatenObjektAus(IDataRecord datensatz)
         {
-            var objekt = Abfragen.ErzeugeDatenObjektAus<T1>(datensatz);
-            return objekt;
+            return Abfragen.ErzeugeDatenObjektAus<T1>(datensatz);
         }
 
         protected virtual T1 _AktualisiereDatenobjektAus(IDataRecord datensatz, T1 element)
@@ -219,13 +218,12 @@ namespace ElvoNex.Datenzugriff
                 reader.Close();
             }
 
-            return new List<T1>(ergebnisliste);
+            return ergebnisliste;
         }
 
         protected virtual Dictionary<string, object> _ErstelleParameterliste()
         {
-            var parameterliste = _FilterWandler.Parameterliste;
-            return parameterliste;
+            return _FilterWandler.Parameterliste;
         }
 
 
@@ -326,9 +324,7 @@ namespace ElvoNex.Datenzugriff
             if (string.IsNullOrEmpty(_FilterWandler.WhereStatement))
                 return sqlStatement;
 
-            var statement = sqlStatement.Contains("WHERE") ? string.Format("{0} AND {1}", sqlStatement, _FilterWandler.WhereStatement) : string.Format("{0} WHERE {1}", sqlStatement, _FilterWandler.WhereStatement);
-
-            return statement;
+            return sqlStatement.Contains("WHERE") ? string.Format("{0} AND {1}", sqlStatement, _FilterWandler.WhereStatement) : string.Format("{0} WHERE {1}", sqlStatement, _FilterWandler.WhereStatement);
         }
 
         protected virtual void _WandleFilterkriterien(ServerParameter serverParameter, IList<Filterkriterium> filterkriterien)

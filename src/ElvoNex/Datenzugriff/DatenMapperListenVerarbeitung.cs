@@ -215,11 +215,9 @@ namespace ElvoNex.Datenzugriff
         this.FuehreAusstehendeAenderungenDurch();
       }
 
-      var listeOhneNull = (from dataParameter in parameterliste.ToList()
+      parameterliste = (from dataParameter in parameterliste
         where dataParameter != null
-        select dataParameter).ToList();
-
-      parameterliste = listeOhneNull.ToArray();
+        select dataParameter).ToArray();
 
       // Every parameter name gets the current query index as a suffix, both in the statement text
       // and in the parameter, so repeated statements in one batch do not clash. For example, @Id

@@ -10,7 +10,7 @@ namespace ElvoNex.Datenzugriff
     {
         public DbConnection Erstelle<T>(ServerParameter serverParameter) where T : DbConnection
         {
-            return (DbConnection) (T)Activator.CreateInstance(typeof (T),
+            return (T)Activator.CreateInstance(typeof (T),
               string.Format("Data Source={0};" +
                           "initial catalog={1};" +
                           "Integrated Security=SSPI;" +
@@ -23,7 +23,7 @@ namespace ElvoNex.Datenzugriff
         {
             var logConnectionstring = ConfigurationManager.AppSettings["DefaultConnection"];
 
-            return (DbConnection) (T) Activator.CreateInstance(typeof (T), logConnectionstring);
+            return (T) Activator.CreateInstance(typeof (T), logConnectionstring);
         }
     }
 }

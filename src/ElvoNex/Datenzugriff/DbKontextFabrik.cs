@@ -20,9 +20,7 @@ namespace ElvoNex.Datenzugriff
 
         public T Erstelle<T>(DbConnection connection)
         {
-            var instance = (T) Activator.CreateInstance(typeof (T), connection, false);
-
-            return instance;
+            return (T) Activator.CreateInstance(typeof (T), connection, false);
         }
     }
 }

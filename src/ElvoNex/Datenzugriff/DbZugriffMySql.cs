@@ -130,8 +130,7 @@ namespace ElvoNex.Datenzugriff
 
 		private static string _ErstelleConnectionString()
 		{
-			var connection = ConfigurationManager.AppSettings["MySqlConnection"];
-			return connection;
+			return ConfigurationManager.AppSettings["MySqlConnection"];
 		}
 
 		public IDbCommand HoleCommand(ServerParameter serverParameter, string selectCommand)
@@ -221,9 +220,7 @@ namespace ElvoNex.Datenzugriff
 		private string _ErstelleParameterliste(IDataParameter[] parameter)
 		{
 			if (parameter == null || parameter.Length == 0) return String.Empty;
-			var parameterliste = parameter.Aggregate(String.Empty, (current, p) => current + " " + p.ParameterName + " = " + p.Value);
-
-		    return parameterliste;
+			return parameter.Aggregate(String.Empty, (current, p) => current + " " + p.ParameterName + " = " + p.Value);
 		}
 
         private static bool _Statementloggen(string selectCommand)

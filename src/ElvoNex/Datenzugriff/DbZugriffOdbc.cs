@@ -344,18 +344,9 @@ namespace ElvoNex.Datenzugriff
 
         private static Boolean _VertrauteVerbindungNutzen()
             {
-            Boolean result;
             var appSetting = ConfigurationManager.AppSettings["VertrauteVerbindung"];
             // Only the exact values "true" and "ja" turn this on; case matters.
-            if ("true" == appSetting || "ja" == appSetting)
-                {
-                result = true;
-                }
-            else
-                {
-                result = false;
-                }
-            return result;
+            return "true" == appSetting || "ja" == appSetting;
             }
 
         private OdbcType _TranslateType(Type columnType)

@@ -143,7 +143,7 @@ namespace ElvoNex.Datenzugriff
 
         private SqlConnection _HoleSqlConnection(ServerParameter serverParameter)
             {
-            if ((null != _SqlConnection))
+            if (null != _SqlConnection)
                 {
                 // A different server or database gives a new connection; the old one is disposed
                 // first.

@@ -38,9 +38,8 @@ namespace ElvoNex.Datenzugriff
             {
             var parameterListe = new List<string>();
             foreach (var item in (Array)wert.Wert)
-                    {
-                var parameter = _Wandel(item);
-                    parameterListe.Add(parameter);
+                {
+                parameterListe.Add(_Wandel(item));
                 }
 
             // Example: an array of 1, "a" and null yields "(1,'a',null)"; an empty array yields

@@ -40,7 +40,7 @@ namespace ElvoNex.Datenzugriff
                     throw new ErgebnisFehler
                         (string.Format
                              ("Fehler in InventurAuswertungenAbfragenBase - _ErmittleSortierungSpalteAnhandEnum - SortierkriterienEnum '{0}' nicht verfügbar.",
-                              key.ToString()));
+                              key));
                     }
                 }
             }

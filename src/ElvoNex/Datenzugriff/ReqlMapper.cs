@@ -106,7 +106,7 @@ namespace ElvoNex.Datenzugriff
 		{
 			// Each parameter name here must match a placeholder in both _SqlUpdate and _SqlInsert.
 			// The same list serves both statements.
-			IDataParameter[] parameterListe = {	Abfragen.ErzeugeParameter("@ReqlId", element.reql_id),
+			return new IDataParameter[] {	Abfragen.ErzeugeParameter("@ReqlId", element.reql_id),
 												Abfragen.ErzeugeParameter("@ReqlDatum", element.reql_datum),
 												Abfragen.ErzeugeParameter("@ReqlServerparameter", element.reql_serverparameter),
 												Abfragen.ErzeugeParameter("@ReqlMethod", element.reql_method),
@@ -117,16 +117,12 @@ namespace ElvoNex.Datenzugriff
 												Abfragen.ErzeugeParameter("@ReqlRequest", element.reql_request),
 												Abfragen.ErzeugeParameter("@ReqlResponse", element.reql_response),
 												Abfragen.ErzeugeParameter("@ReqlException", element.reql_exception) };
-
-			return parameterListe;
 		}
 
 		protected override IDataParameter[] _ErstelleParameterListeFuerLoeschung(Reql element)
 		{
             // Delete needs only the key; it matches @ReqlId in _SqlDelete.
-            IDataParameter[] parameterListe = {	Abfragen.ErzeugeParameter("@ReqlId", element.reql_id) };
-
-			return parameterListe;
+            return new IDataParameter[] {	Abfragen.ErzeugeParameter("@ReqlId", element.reql_id) };
 		}
 
 		protected override void _SetzeAktuelleFehlermeldungenFuer(Reql element)

@@ -72,20 +72,17 @@ namespace ElvoNex.Datenzugriff
 
 		private object _HoleWertAusDatenbank(ServerParameter serverParameter)
 		{
-			var wert = _Abfrage.ErmittleWertAusStatement(serverParameter, _SqlStatement, _ErzeugeParameter(),
+			return _Abfrage.ErmittleWertAusStatement(serverParameter, _SqlStatement, _ErzeugeParameter(),
 				CommandType.Text);
-			return wert;
 		}
 
 		private IDataParameter[] _ErzeugeParameter()
 		{
-			var parameter = new[]
+			return new[]
 			{
 				_Abfrage.ErzeugeParameter("@Mandant", _AktuelleServerParameter.Mandant),
 				_Abfrage.ErzeugeParameter("@Tabelle", _Tabellenname)
 			};
-
-			return parameter;
 		}
 	}
 }

@@ -72,7 +72,7 @@ namespace ElvoNex.Datenzugriff
 
 		protected T2 _FuehreAufrufDurch(ServerParameter serverParameter, IDataParameter[] spParameter)
 		{
-			var anwendungsergebnis = default(T2);
+			T2 anwendungsergebnis;
 			// Exceptions never leave this method. Any failure becomes a result built by
 			// _VerarbeiteFehler.
 			try

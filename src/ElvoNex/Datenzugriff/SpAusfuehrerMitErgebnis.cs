@@ -26,8 +26,7 @@ namespace ElvoNex.Datenzugriff
 		protected override T3 _ErzeugeRueckgabewert()
 		{
 			// An empty error object signals success to callers.
-			var anwendungsergebnis = new T3() {Buchungsfehler = new FehlerObjekt()};
-			return anwendungsergebnis;
+			return new T3() {Buchungsfehler = new FehlerObjekt()};
 		}
 
 		protected override T3 _VerarbeiteFehler(Exception exception)

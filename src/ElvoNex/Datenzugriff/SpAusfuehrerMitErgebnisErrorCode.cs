@@ -51,8 +51,7 @@ namespace ElvoNex.Datenzugriff
 
 		protected override T3 _ErzeugeRueckgabewert(IList<BuchungsrueckgabewertErrorCode> liste)
 		{
-			var anwendungsergebnis = new T3 {Buchungsfehler = _ErstelleFehlerObjekt(liste)};
-			return anwendungsergebnis;
+			return new T3 {Buchungsfehler = _ErstelleFehlerObjekt(liste)};
 		}
 
 		private FehlerObjekt _ErstelleFehlerObjekt(IList<BuchungsrueckgabewertErrorCode> liste)
