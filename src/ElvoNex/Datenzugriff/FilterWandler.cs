@@ -236,16 +236,16 @@ namespace ElvoNex.Datenzugriff
 		private string _ErzeugeParameterAus(string separator, Array wert)
 		{
 			var parameterListe = new List<string>();
-			foreach (var und in wert)
+			foreach (var einzelwert in wert)
 			{
 				var paramterString = "@FP" + (++_AnzahlParameter + _Parameternummeroffset);
 				if (Anwendungsdaten.DbVerbindung != DatenbankVerbindung.MySql)
 				{
-					Parameterliste.Add(paramterString, und is String ? new FilterWert {Wert = und} : und);
+					Parameterliste.Add(paramterString, einzelwert is String ? new FilterWert {Wert = einzelwert} : einzelwert);
 				}
 				else
 				{
-                    Parameterliste.Add(paramterString, und);
+                    Parameterliste.Add(paramterString, einzelwert);
 				}
 				parameterListe.Add(paramterString);
 			}
