@@ -495,9 +495,8 @@ namespace ElvoNex.Datenzugriff
       
       if (parameterWert is string)
       {
-        // Only strings whose parameter name IstDieSpalteEnthalten in _NCharFelder lists get
-        // DbType.String with an explicit size; all other values use the provider's default
-        // parameter.
+        // Only strings whose parameter name _NCharFelder lists get DbType.String with an
+        // explicit size; all other values use the provider's default parameter.
         if (!_NCharFelder.IstDerParameterEinNChar(parameterString))
         {
           return _DbZugriff.ErzeugeParameter(parameterString, parameterWert);

@@ -381,7 +381,7 @@ namespace ElvoNex.Datenzugriff
     }
 
     /// <summary>
-    /// Erweiterts the aktuelle fehlermeldungen asynchronous um.
+    /// Erweitert die aktuellen Fehlermeldungen um eine Meldung.
     /// </summary>
     /// <param name="fehlermeldung">The fehlermeldung.</param>
     private void _ErweitereAktuelleFehlermeldungenUm(string fehlermeldung)

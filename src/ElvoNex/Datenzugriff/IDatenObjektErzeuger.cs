@@ -10,7 +10,7 @@ namespace ElvoNex.Datenzugriff
     public interface IDatenObjektErzeuger<T1> where T1 : IAbbildung
     {
         /// <summary>
-        /// Converts one reader record into a domain object.
+        /// Sets the query executor that reads the records.
         /// </summary>
         void SetAbfrage(IAbfragenAusfuehrer abfrage);
 
