@@ -69,8 +69,7 @@ namespace ElvoNex.Logging
                 if (!string.IsNullOrWhiteSpace(eintrag) && eintrag.ToUpper().Contains("ILOG "))
                     return;
                 var log = _ErstelleLogFuer(logger, level, userId, eintrag, exception);
-                var fehler = Speichere(new ServerParameter { DbServer = Settings.DefaultDb }, log);
-                fehler.HatFehler();
+                Speichere(new ServerParameter { DbServer = Settings.DefaultDb }, log);
             }
             catch (Exception)
             {
