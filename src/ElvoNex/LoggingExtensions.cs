@@ -8,7 +8,7 @@ namespace ElvoNex
 {
     public static class LoggingExtensions
     {
-        public static string ErzeugeAusgabe<IDbParameter>(this IEnumerable<IDbParameter> liste)
+        public static string ErzeugeAusgabe<T>(this IEnumerable<T> liste)
         {
             if (liste == null)
                 return string.Empty;
@@ -28,19 +28,19 @@ namespace ElvoNex
         {
             try
             {
-                var abfrageIndex = 0;
-                var abfrage = new StackFrame(abfrageIndex, true);
-                var strings = new List<string>();
+                var stackFrameIndex = 0;
+                var stackFrame = new StackFrame(stackFrameIndex, true);
+                var zeilen = new List<string>();
                 // A frame beyond the top of the stack prints as "<null>", which ends the loop.
-                while (abfrage.ToString().Trim() != "<null>")
+                while (stackFrame.ToString().Trim() != "<null>")
                 {
-                    var method = abfrage.GetMethod();
-                    var line = abfrage.GetFileLineNumber();
+                    var method = stackFrame.GetMethod();
+                    var line = stackFrame.GetFileLineNumber();
                     var zeile = $"{method.Name} --> {method.DeclaringType?.FullName ?? string.Empty} at line {line}";
-                    strings.Add(zeile);
-                    abfrage = new StackFrame(++abfrageIndex, true);
+                    zeilen.Add(zeile);
+                    stackFrame = new StackFrame(++stackFrameIndex, true);
                 }
-                return string.Join("," + Environment.NewLine, strings);
+                return string.Join("," + Environment.NewLine, zeilen);
             }
             catch (Exception ausnahme)
             {

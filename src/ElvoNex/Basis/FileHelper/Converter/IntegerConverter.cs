@@ -39,11 +39,11 @@ namespace ElvoNex.Basis.FileHelper.Converter
         public override object StringToField(string wert)
         {
             // Example with "4": "1234500" becomes "123", giving 123.
-            string tmp = wert.KuerzeAuf(wert.Length - _ZuKuerzendenStellen);
+            string gekuerzterWert = wert.KuerzeAuf(wert.Length - _ZuKuerzendenStellen);
             int rueckgabe;
             // Unparsable or empty text becomes 0 instead of raising an error, so bad input is not
             // reported.
-            int.TryParse(tmp, out rueckgabe);
+            int.TryParse(gekuerzterWert, out rueckgabe);
             return rueckgabe;
         }
 
