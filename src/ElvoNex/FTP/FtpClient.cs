@@ -203,8 +203,7 @@ namespace ElvoNex.FTP
         private bool _RufeDateiAb(string dateiName, string dateiNameFuerSpeicherung)
         {
             var ftpAdresse = new Uri(_Konfiguration.BaseUri(), dateiName);
-            var fetchedFromFtpServer = _DownloadDatei(ftpAdresse, Path.Combine(_SpeicherpfadFuerDownload, dateiNameFuerSpeicherung));
-            return fetchedFromFtpServer;
+            return _DownloadDatei(ftpAdresse, Path.Combine(_SpeicherpfadFuerDownload, dateiNameFuerSpeicherung));
         }
 
         public virtual void _OnSchreibeDenDateinamen(string dateiname)
@@ -235,7 +234,7 @@ namespace ElvoNex.FTP
 
         private IList<string> _DownloadDateiListe(Uri ftpAdresse)
         {
-            List<string> dateiNamen = new List<string>();
+            List<string> dateiNamen;
             // The SFTP listing returns every regular file, but the FTP listing is filtered by file
             // extension. As a result the extension rule applies only to plain FTP.
             if (_Konfiguration.TransferMode() == FtpTransferMode.Sftp)

@@ -65,9 +65,7 @@ INSERT ilog (ilog_datum, ilog_thread, ilog_level, ilog_logger, ilog_eintrag, ilo
                        {
                            Abfragen.ErzeugeParameter("@User", userId)
                        };
-            var obj = Abfragen.ErmittleWertAusStatement(serverParameter, statement, para, CommandType.Text);
-            var ergebnis = obj as string;
-            return ergebnis;
+            return Abfragen.ErmittleWertAusStatement(serverParameter, statement, para, CommandType.Text) as string;
         }
 
         /// <summary>

@@ -42,9 +42,7 @@ namespace ElvoNex.UserLogin
             }
 
             // Mandant is not set here and stays 0.
-            var user = _ErstelleUserAus(erg, benutzer);
-
-            return user;
+            return _ErstelleUserAus(erg, benutzer);
         }
 
         private User _ErstelleUserAus(Isvr db, Benu benutzer)

@@ -41,14 +41,12 @@ namespace ElvoNex.UserLogin
                 return null;
             }
 
-            var erg = new Isvr
+            return new Isvr
             {
                 isvr_servername = eintrag.Servername,
                 isvr_datenbankname = eintrag.Datenbankname,
                 isvr_haendlerid = eintrag.Haendlerid,
             };
-
-            return erg;
         }
 
         public Benu HoleBenutzer(ServerParameter serverParameter, List<Filterkriterium> filter)
@@ -62,14 +60,12 @@ namespace ElvoNex.UserLogin
                 return null;
             }
 
-            var bn = new Benu
+            return new Benu
             {
                 benu_userid = eintrag.Userid,
                 benu_sprache = eintrag.Sprache,
                 benu_domainlogin = eintrag.Domainlogin,
             };
-
-            return bn;
         }
 
         protected override void _PruefeSchluesselFelder(User element)
@@ -85,7 +81,7 @@ namespace ElvoNex.UserLogin
         /// </summary>
         public override User ErzeugeDatenObjektAus(IDataRecord datensatz)
         {
-            var erg = new User
+            return new User
             {
                 Servername = _ErmittleWert<string>(datensatz, "isvr_servername"),
                 Datenbankname = _ErmittleWert<string>(datensatz, "isvr_datenbankname"),
@@ -95,8 +91,6 @@ namespace ElvoNex.UserLogin
                 Sprache = _ErmittleWert<string>(datensatz, "benu_sprache"),
                 Status = ElementStatus.Geladen,
             };
-
-            return erg;
         }
 
         protected override IDataParameter[] _ErstelleParameterListeFuerLoeschung(User element)

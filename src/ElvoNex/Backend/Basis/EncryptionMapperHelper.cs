@@ -7,8 +7,7 @@ namespace ElvoNex.Backend.Basis
 
         public static string PasseStatementAn(string statement)
         {
-            var cmdText = $"{SqlKeyOpen} {statement}; {SqlKeyClose}";
-            return cmdText;
+            return $"{SqlKeyOpen} {statement}; {SqlKeyClose}";
         }
     }
 }
