@@ -38,7 +38,7 @@ public class DecimalConverter : ConverterBase
     public override object StringToField(string wert)
     {
         // decimal.Parse uses the current culture and throws on empty or invalid text.
-        return Convert.ToDecimal((decimal.Parse(wert) / _Divisor));
+        return decimal.Parse(wert) / _Divisor;
     }
 
     /// <summary>

@@ -115,8 +115,7 @@ namespace Implementationen
 
         protected virtual string _LiesDieNaechsteZeile()
         {
-            string rueckgabe = _Reader.ReadLine();
-            return rueckgabe;
+            return _Reader.ReadLine();
         }
 
         private void _FuegeDenDatensaetzenHinzu(string zeile)
@@ -150,8 +149,7 @@ namespace Implementationen
 
         protected virtual object[] _UebernehmeZeileInAbbildung(string zeile)
         {
-            object[] datenSatz = _FileHelperEngine.ReadString(zeile);
-            return datenSatz;
+            return _FileHelperEngine.ReadString(zeile);
         }
 
         private T _ErstelleFehlerDatenSatz(string originalZeile, string fehler)
@@ -177,9 +175,9 @@ namespace Implementationen
 
         private static void _HoleOriginalzeile(string zeile, object[] datenSatz)
         {
-            var tmp = datenSatz[0] as IStandardImportZeile;
-            if (tmp == null) return;
-            tmp.Original = zeile;
+            var importZeile = datenSatz[0] as IStandardImportZeile;
+            if (importZeile == null) return;
+            importZeile.Original = zeile;
         }
 
         protected virtual void _ErzeugeReader(string dateiname)

@@ -169,8 +169,7 @@ namespace Implementationen
 				// The whole list, including the elements already deleted above, is handed to the
 				// mapper; how it treats Geloescht entries is up to the mapper.
 				Mapper.SpeichereListe(parameter, liste);
-				fehlerObjekt = Mapper.AktuelleFehlermeldungen ?? new FehlerObjekt();
-				return fehlerObjekt;
+				return Mapper.AktuelleFehlermeldungen ?? new FehlerObjekt();
 			}
 			catch (Exception ex)
 			{

@@ -173,8 +173,7 @@ namespace Implementationen
                 FilterListe = new List<Filterkriterium>() { userFilter, user0Filter }
             };
 
-            List<Filterkriterium> filterListe = new List<Filterkriterium>() { filterFuerOptionsNummer, umschliessenderFilter };
-            return filterListe;
+            return new List<Filterkriterium>() { filterFuerOptionsNummer, umschliessenderFilter };
         }
 
         [OperationBehavior(Impersonation = ImpersonationOption.Allowed)]
